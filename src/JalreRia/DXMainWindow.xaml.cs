@@ -628,7 +628,7 @@ namespace JalreRia
                             item.type = "TMP";
                             // The fields carry two implied decimals, so "0000002534" becomes
                             // 25.34.
-                            item.val_temp = Convert.ToDouble(_recvPacket.Substring(23, 10)) / 100;
+                            item.val_temp = Convert.ToDouble(_recvPacket.Substring(22, 10)) / 100;
                             item.val_hum = Convert.ToDouble(_recvPacket.Substring(32, 10)) / 100;
 
                             // SetterStatus
