@@ -465,6 +465,16 @@ namespace JalreRia
             }
         }
 
+        private void SetServer()
+        {
+            // Devices connect to this port.
+            socket = new EasySocketX.EasySocketXX();
+            socket.SPort = 7000;
+            socket.OnSConnect += socket_OnSConnect;
+            socket.OnSConnected += socket_OnSConnected;
+            socket.OnSDataReceiveString += socket_OnSDataReceiveString;
+        }
+
         private void socket_OnSConnected(string DataID, string LocalName, string PeerIP, string PeerPort, string IP, string Port, int UserDataSize, int UserDataPoint)
         {
             try
