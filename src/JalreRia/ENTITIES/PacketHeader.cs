@@ -1,0 +1,7 @@
+namespace JalreRia.ENTITIES
+{
+    public class PacketHeader
+    {
+        public string strCmd { get; set; }
+    }
+}

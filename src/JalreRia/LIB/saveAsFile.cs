@@ -1,0 +1,19 @@
+using System;
+using System.IO;
+
+namespace JalreRia.LIB
+{
+    /// <summary>
+    /// The day's packet log in C:\POPLog, the folder that btnShowFolder opens.
+    /// </summary>
+    public static class saveAsFile
+    {
+        public static void Write(string packet)
+        {
+            string folder = @"C:\POPLog";
+            Directory.CreateDirectory(folder);
+            File.AppendAllText(Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd") + ".log"),
+                DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss] ") + packet + Environment.NewLine);
+        }
+    }
+}
