@@ -35,7 +35,7 @@ namespace JalreRia.LIB
         public static void GetEnv(string section, string key, StringBuilder lpstr)
         {
             List<string> lines = ReadLines();
-            int index = Find(lines, section, key, out int sectionEnd);
+            int index = Find(lines, section, key, out _);
             lpstr.Clear();
             if (index < 0) return;
             string value = lines[index].Substring(lines[index].IndexOf('=') + 1).Trim();
