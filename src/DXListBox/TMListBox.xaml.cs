@@ -55,6 +55,7 @@ namespace DXListBox
         public void Clear()
         {
             _sp.Children.Clear();
+            logCount = 0;
         }
 
         /// <summary>
