@@ -38,6 +38,7 @@ namespace JalreRia
         private int[] arrSignal = new int[3];
         Thread thInsert;
         private string _recvPacket = string.Empty;
+        private Dictionary<string, string> recvPackets = new Dictionary<string, string>();
 
         static ucIPList item;
         private static int ucCount = 0;
@@ -549,8 +550,9 @@ namespace JalreRia
             try
             {
                 // Packets are framed by '$' and '#'. A '$' always restarts the buffer, and a '#'
-                // completes and handles it. The buffer survives between calls, so a packet split
-                // across receives is reassembled.
+                // completes and handles it. Each device (DataID) keeps its own buffer between calls,
+                // so a packet split across receives is reassembled without mixing devices.
+                _recvPacket = recvPackets.ContainsKey(DataID) ? recvPackets[DataID] : string.Empty;
                 for (int i = 0; i < DataSize; i++)
                 {
                     if (DataString[i] == '$')
@@ -680,6 +682,10 @@ namespace JalreRia
             catch (Exception ex)
             {
                 lp_errorlog.Write("socket_OnSDataReceiveString() -> " + ex.Message);
+            }
+            finally
+            {
+                recvPackets[DataID] = _recvPacket;
             }
         }
     }
