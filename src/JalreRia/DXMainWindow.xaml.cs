@@ -169,6 +169,7 @@ namespace JalreRia
                 socket.SDisconnectAll();
                 socket.ServerActive = false;
                 _sp.Children.Clear();
+                thInsert.Abort();
 
                 btnStartServer.IsEnabled = true;
                 btnStopServer.IsEnabled = false;
