@@ -48,7 +48,7 @@ namespace JalreRia
         public DXMainWindow()
         {
             // More than one process with this name means another server is already running.
-            // Answering Yes continues startup anyway.
+            // Answering Yes continues startup anyway. Answering No closes the window and stops here.
             Process[] processArr = Process.GetProcessesByName("JalreRia");
             if (processArr.Length > 1)
             {
