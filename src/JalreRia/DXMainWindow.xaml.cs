@@ -335,9 +335,9 @@ namespace JalreRia
                             }
                         }
                     }
-                    catch (Exception e)
+                    catch (Exception e) when (!(e is ThreadAbortException))
                     {
-
+                        lp_errorlog.Write("Run() -> " + e.Message);
                     }
                     finally
                     {
