@@ -59,6 +59,7 @@ namespace JalreRia
                 else
                 {
                     this.Close();
+                    return;
                 }
             }
 
@@ -568,8 +569,8 @@ namespace JalreRia
                         saveAsFile.Write(_recvPacket);
 
                         // Packets whose second character is 'G' are logged and saved to file but
-                        // get no further handling.
-                        if (_recvPacket.Substring(1, 1) == "G") return;
+                        // get no further handling; the rest of the receive is still read.
+                        if (_recvPacket.Substring(1, 1) == "G") continue;
 
                         PacketHeader header = new PacketHeader();
                         header.strCmd = _recvPacket.Split('$')[1].Split('#')[0].ToString();
