@@ -588,7 +588,7 @@ namespace JalreRia
 
                         // Counter packet, 32 characters long. Characters 7 to 20 hold the device
                         // time as yyyyMMddHHmmss, and character 6 is the count type.
-                        if (_recvPacket.Length == 32)
+                        else if (_recvPacket.Length == 32)
                         {
                             PCOUNT item = new PCOUNT();
                             item.ip = DataID.Split('(')[0];
