@@ -19,4 +19,5 @@ GRANT ALL ON \`$db\`.* TO '$account'@'localhost';
 SQL
 mariadb "$db" < src/JalreRia/schema.sql
 
+dotnet build JalreRia.sln
 dotnet test JalreRia.sln
