@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Installs MariaDB from Debian's packages when it is missing, starts it, creates the database and
-# the account that the default ini names, loads the schema, then runs the tests. Run it as root.
+# the account that the default ini names, loads the schema, then builds the solution and runs the
+# tests. Run it as root.
 set -euo pipefail
 cd "$(dirname "$0")"
 
