@@ -11,9 +11,10 @@ namespace JalreRia.LIB
         public static void Write(string packet)
         {
             string folder = @"C:\POPLog";
+            DateTime now = DateTime.Now;
             Directory.CreateDirectory(folder);
-            File.AppendAllText(Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd") + ".log"),
-                DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss] ") + packet + Environment.NewLine);
+            File.AppendAllText(Path.Combine(folder, now.ToString("yyyyMMdd") + ".log"),
+                now.ToString("[yyyy-MM-dd HH:mm:ss] ") + packet + Environment.NewLine);
         }
     }
 }
