@@ -27,13 +27,13 @@ namespace DXListBox
             // can be slightly later than the call.
             this.Dispatcher.BeginInvoke(new Action(delegate ()
             {
-                System.Windows.Controls.Label items = new System.Windows.Controls.Label();
-                items.Foreground = scBrush;
-                items.Content = DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss] ") + str;
-                items.FontSize = nFontSize;
+                System.Windows.Controls.Label label = new System.Windows.Controls.Label();
+                label.Foreground = scBrush;
+                label.Content = DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss] ") + str;
+                label.FontSize = nFontSize;
 
                 // How many Items are in? If more than 100 Delete first item.
-                _sp.Children.Add( items );
+                _sp.Children.Add( label );
 
                 // This caps the list at 101 lines. logCount rises to 101 over the first 101
                 // writes, and after that each new line drops the oldest one.

@@ -26,7 +26,7 @@ namespace JalreRia
         public static DXListBox.TMListBox lp_systemlog = new DXListBox.TMListBox();
         public static DXListBox.TMListBox lp_errorlog = new DXListBox.TMListBox();
         public static StackPanel _sp = new StackPanel();
-        System.Windows.Threading.DispatcherTimer t;
+        System.Windows.Threading.DispatcherTimer timer;
 
         EasySocketX.EasySocketXX socket;
 
@@ -93,7 +93,7 @@ namespace JalreRia
             // loop does not keep running.
             this.Unloaded += (s, e) =>
             {
-                if (t.IsEnabled) t.Stop();
+                if (timer.IsEnabled) timer.Stop();
                 if (socket.ServerActive) socket.ServerActive = false;
                 isRunning = false;
                 if (thInsert.IsAlive) thInsert.Abort();
@@ -182,8 +182,8 @@ namespace JalreRia
             btnAsyncTime.Click += (s, e) =>
             {
                 // The time is sent as yyyyMMddHHmmss inside the fixed "$011" frame.
-                int ll = socket.SBrodcastMsg(string.Format("$011   {0:yyyyMMddHHmmss}  #", DateTime.Now));
-                lp_systemlog.Write("Client Async Complete! (" + ll + "/" + socket.SConnectedCount + ")");
+                int sentCount = socket.SBrodcastMsg(string.Format("$011   {0:yyyyMMddHHmmss}  #", DateTime.Now));
+                lp_systemlog.Write("Client Async Complete! (" + sentCount + "/" + socket.SConnectedCount + ")");
             };
 
             // Close Program
@@ -288,7 +288,7 @@ namespace JalreRia
                             for (int i = 0; i < rows.Count; i++)
                             {
                                 // Set
-                                object obj = DbMySQL.mDML(string.Format(@"INSERT INTO selvozo_생산관리_P_IOTData
+                                object inserted = DbMySQL.mDML(string.Format(@"INSERT INTO selvozo_생산관리_P_IOTData
                                                                       (
                                                                           ip
                                                                           , type
@@ -317,10 +317,10 @@ namespace JalreRia
 
                                 // mDML is expected to return the affected row count, and exactly 1
                                 // means the row was inserted.
-                                if (Convert.ToInt32(obj) == 1)
+                                if (Convert.ToInt32(inserted) == 1)
                                 {
-                                    object obj2 = DXProc.Set<PCOUNT>(eSP.IOT_SET2, rows[i]);
-                                    if (Convert.ToInt32(obj2) == 1)
+                                    object updated = DXProc.Set<PCOUNT>(eSP.IOT_SET2, rows[i]);
+                                    if (Convert.ToInt32(updated) == 1)
                                         lp_systemlog.Write("DATABASE INSERT 성공! " + (i + 1) + " / " + rows.Count);
                                     else
                                     {
@@ -328,7 +328,7 @@ namespace JalreRia
                                         break;
                                     }
                                 }
-                                else if (Convert.ToInt32(obj) == 0)
+                                else if (Convert.ToInt32(inserted) == 0)
                                 {
                                     lp_errorlog.Write("Run -> Insert 실패!" + (i + 1) + " / " + rows.Count);
                                     break;
@@ -431,9 +431,9 @@ namespace JalreRia
         {
             try
             {
-                t = new System.Windows.Threading.DispatcherTimer();
-                t.Interval = new TimeSpan(0, 0, 1);
-                t.Tick += (s, e) =>
+                timer = new System.Windows.Threading.DispatcherTimer();
+                timer.Interval = new TimeSpan(0, 0, 1);
+                timer.Tick += (s, e) =>
                 {
                     lbDate.Content = DateTime.Now.ToString("yyyy년 MM월 dd일");
                     lbTime.Content = DateTime.Now.ToString("HH:mm:ss");
@@ -452,19 +452,19 @@ namespace JalreRia
                             }
                         }
 
-                        int ll = socket.SBrodcastMsg(string.Format("$time={0:yyyyMMddHHmmss}#", DateTime.Now));
-                        lp_systemlog.Write("Client Async Complete! (" + ll + "/" + socket.SConnectedCount + ")");
+                        int sentCount = socket.SBrodcastMsg(string.Format("$time={0:yyyyMMddHHmmss}#", DateTime.Now));
+                        lp_systemlog.Write("Client Async Complete! (" + sentCount + "/" + socket.SConnectedCount + ")");
                     }
                 };
-                t.Start();
+                timer.Start();
                 lp_systemlog.Write("타이머가 시작되었습니다.");
             }
             catch (Exception ex)
             {
                 lp_errorlog.Write("TIMER ERROR: " + ex.Message);
                 lp_errorlog.Write("타이머에 문제가 발생하여 종료 후 재시작됩니다.");
-                t.Stop();
-                t.Start();
+                timer.Stop();
+                timer.Start();
             }
         }
 
@@ -484,25 +484,25 @@ namespace JalreRia
             {
                 // This is the IP part of "ip(port)". One entry is kept per IP, so reconnects from
                 // a new port do not add rows.
-                string datasplit = DataID.Split('(')[0];
+                string deviceIP = DataID.Split('(')[0];
 
                 // Drop null IP
-                if (datasplit == "0.0.0.0" || IP == "0.0.0.0")
+                if (deviceIP == "0.0.0.0" || IP == "0.0.0.0")
                     return;
 
-                // __m counts the entries that differ from this IP. The IP is new only when every
-                // entry differs. On the first connection, the block above adds it and the loop
-                // then finds a match.
-                int __m = 0;
+                // differentCount counts the entries that differ from this IP. The IP is new only
+                // when every entry differs. On the first connection, the block above adds it and
+                // the loop then finds a match.
+                int differentCount = 0;
                 if (ipList.Count == 0)
                 {
                     ucCount++;
                     item = new ucIPList();
                     item.lbNo.Content = ucCount.ToString();
-                    item.lbIP.Content = datasplit;
+                    item.lbIP.Content = deviceIP;
                     item.lbDateTime.Content = DateTime.Now.ToString("HH:mm:ss");
 
-                    ipList.Add(datasplit);
+                    ipList.Add(deviceIP);
                     ucIpList.Add(item);
 
                     _sp.Children.Add(item);
@@ -510,19 +510,19 @@ namespace JalreRia
                 }
                 for (int i = 0; i < ipList.Count; i++)
                 {
-                    if (datasplit != ipList[i])
+                    if (deviceIP != ipList[i])
                     {
-                        __m++;
+                        differentCount++;
                     }
-                    if (__m == ipList.Count)
+                    if (differentCount == ipList.Count)
                     {
                         ucCount++;
                         item = new ucIPList();
                         item.lbNo.Content = ucCount.ToString();
-                        item.lbIP.Content = datasplit;
+                        item.lbIP.Content = deviceIP;
                         item.lbDateTime.Content = DateTime.Now.ToString("HH:mm:ss");
 
-                        ipList.Add(datasplit);
+                        ipList.Add(deviceIP);
                         ucIpList.Add(item);
 
                         _sp.Children.Add(item);
@@ -542,9 +542,9 @@ namespace JalreRia
             // DataID has the form "ip(port)". Other handlers split at '(' to get the device IP.
             SaveDataID = PeerIP + "(" + PeerPort + ")";
             lp_systemlog.Write("[" + SaveDataID + "] Client Connected!");
-            int ll = socket.SBrodcastMsg(string.Format("$time={0:yyyyMMddHHmmss}#", DateTime.Now));
+            int sentCount = socket.SBrodcastMsg(string.Format("$time={0:yyyyMMddHHmmss}#", DateTime.Now));
             // The logged counts add one to both the delivered and the connected totals.
-            lp_systemlog.Write("Client Async Complete! (" + (ll + 1) + "/" + (socket.SConnectedCount + 1) + ")");
+            lp_systemlog.Write("Client Async Complete! (" + (sentCount + 1) + "/" + (socket.SConnectedCount + 1) + ")");
         }
 
         private void socket_OnSDataReceiveString(string DataID, string DataString, int DataSize, int UserDataSize, int UserDataPoint, bool OnTimeOut)
