@@ -46,7 +46,7 @@ namespace DXListBox
 
                 // Keeps the newest entry in view after each add.
                 scrollViewer.ScrollToBottom();
-            }), new System.Object[] { });
+            }));
         }
 
         /// <summary>

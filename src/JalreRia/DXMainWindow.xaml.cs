@@ -258,8 +258,7 @@ namespace JalreRia
                     try
                     {
                         //Get
-                        object ret = null;
-                        ret = DXProc.Get<PCOUNT>(eSP.IOT_GET, new PCOUNT()
+                        object ret = DXProc.Get<PCOUNT>(eSP.IOT_GET, new PCOUNT()
                         {
                             rcvdt = DateTime.Now
                         });
@@ -319,8 +318,8 @@ namespace JalreRia
                                 // means the row was inserted.
                                 if (Convert.ToInt32(inserted) == 1)
                                 {
-                                    object updated = DXProc.Set<PCOUNT>(eSP.IOT_SET2, rows[i]);
-                                    if (Convert.ToInt32(updated) == 1)
+                                    int updated = DXProc.Set<PCOUNT>(eSP.IOT_SET2, rows[i]);
+                                    if (updated == 1)
                                         lp_systemlog.Write("DATABASE INSERT 성공! " + (i + 1) + " / " + rows.Count);
                                     else
                                     {
@@ -387,7 +386,7 @@ namespace JalreRia
             // TIMESYNC
             Env.GetEnv("TIMESYNC", "ISSYNC", lpstr);
             // Only "1" enables sync. A missing or other value leaves it off.
-            cbIsSync.IsChecked = lpstr.ToString() == "1" ? true : false;
+            cbIsSync.IsChecked = lpstr.ToString() == "1";
             Env.GetEnv("TIMESYNC", "SYNCTIME", lpstr);
             cbSyncTime.Text = lpstr.ToString();
         }
@@ -560,11 +559,11 @@ namespace JalreRia
                     if (DataString[i] == '$')
                     {
                         _recvPacket = string.Empty;
-                        _recvPacket += DataString[i].ToString();
+                        _recvPacket += DataString[i];
                     }
                     else if (DataString[i] == '#')
                     {
-                        _recvPacket += DataString[i].ToString();
+                        _recvPacket += DataString[i];
                         lp_datalog.Write(_recvPacket);
                         saveAsFile.Write(_recvPacket);
 
@@ -573,7 +572,7 @@ namespace JalreRia
                         if (_recvPacket.Substring(1, 1) == "G") continue;
 
                         PacketHeader header = new PacketHeader();
-                        header.strCmd = _recvPacket.Split('$')[1].Split('#')[0].ToString();
+                        header.strCmd = _recvPacket.Split('$')[1].Split('#')[0];
 
                         if (_recvPacket == "$time?#")
                         {
@@ -582,7 +581,7 @@ namespace JalreRia
                         }
                         else if (_recvPacket == "$alive?#")
                         {
-                            string sendstr = string.Format("$isalive#");
+                            string sendstr = "$isalive#";
                             socket.SSendString(DataID, sendstr);
                         }
 
@@ -663,12 +662,12 @@ namespace JalreRia
                             header.strCmd = _recvPacket.Substring(1, 3);
                             if (header.strCmd == "010")
                             {
-                                string sendstr = string.Format("$011   {0:yyyyMMddHHmmss}00#", DateTime.Now.ToString("yyyyMMddHHmmss"));
+                                string sendstr = string.Format("$011   {0:yyyyMMddHHmmss}00#", DateTime.Now);
                                 socket.SSendString(DataID, sendstr);
                             }
                             else if (header.strCmd == "020")
                             {
-                                string sendstr = string.Format("$021                 00#");
+                                string sendstr = "$021                 00#";
                                 socket.SSendString(DataID, sendstr);
                             }
                         }
@@ -678,7 +677,7 @@ namespace JalreRia
                         }
                     }
                     else
-                        _recvPacket += DataString[i].ToString();
+                        _recvPacket += DataString[i];
                 }
             }
             catch (Exception ex)
