@@ -1,5 +1,6 @@
 // Stand-in for the EasySocketX socket component: a TCP server on System.Net.Sockets with only the
 // members that DXMainWindow calls. Events are raised synchronously on the thread that created it.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
@@ -75,8 +76,8 @@ namespace EasySocketX
                     reached++;
                 }
                 catch (IOException) { }
-                catch (System.ObjectDisposedException) { }
-                catch (System.InvalidOperationException) { }
+                catch (ObjectDisposedException) { }
+                catch (InvalidOperationException) { }
             }
             return reached;
         }
@@ -101,7 +102,7 @@ namespace EasySocketX
                 }
             }
             catch (SocketException) { }
-            catch (System.ObjectDisposedException) { }
+            catch (ObjectDisposedException) { }
         }
 
         private void Serve(TcpClient client)
@@ -130,8 +131,8 @@ namespace EasySocketX
                 }
             }
             catch (IOException) { }
-            catch (System.ObjectDisposedException) { }
-            catch (System.InvalidOperationException) { }
+            catch (ObjectDisposedException) { }
+            catch (InvalidOperationException) { }
             finally
             {
                 lock (clients)
@@ -140,7 +141,7 @@ namespace EasySocketX
             }
         }
 
-        private void Raise(System.Action handler)
+        private void Raise(Action handler)
         {
             if (context == null) handler();
             else context.Send(_ => handler(), null);
